@@ -1,0 +1,35 @@
+using System;
+using Core.Systems.SceneSystem;
+using UnityEngine;
+using VContainer;
+
+namespace Global.Views.Scene
+{
+    /// <summary>
+    /// Sends the player to targetSceneName when Interact is called.
+    /// </summary>
+    [Serializable]
+    public class ScenePortalView : MonoBehaviour
+    {
+        [Header("Destination")]
+        [SerializeField] private string targetSceneName;
+        /// <summary>
+        /// Serialized with the destination, but Interact passes only the scene name to the scene
+        /// service.
+        /// </summary>
+        [SerializeField] private string entranceId;
+
+        private ISceneService _sceneLoader;
+
+        [Inject]
+        public void Construct(ISceneService sceneLoader)
+        {
+            _sceneLoader = sceneLoader;
+        }
+
+        public void Interact()
+        {
+            _sceneLoader.LoadScene(targetSceneName);
+        }
+    }
+}

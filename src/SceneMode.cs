@@ -1,0 +1,11 @@
+using UniRx;
+
+/// <summary>
+/// Global namespace, unlike the other types here.
+/// </summary>
+public enum SceneMode
+{
+    None,
+    Menu,
+    Game
+}

@@ -1,0 +1,35 @@
+using System;
+using Core.Providers.SceneState;
+using UnityEngine;
+using VContainer;
+using UniRx;
+
+namespace UIScene.Views
+{
+    /// <summary>
+    /// Shows its hint only while the mode is exactly First.
+    /// </summary>
+    public class TextView2: MonoBehaviour
+    {
+        private ISceneStateProvider _sceneStateProvider;
+    
+        [SerializeField] private GameObject textPrefab;
+
+        [Inject]
+        private void Construct(ISceneStateProvider sceneStateProvider)
+        {
+            _sceneStateProvider = sceneStateProvider;
+        }
+
+        private void Start()
+        {
+            _sceneStateProvider.CurrentMode.Subscribe(HandleStateChange).AddTo(this);
+        }
+    
+        private void HandleStateChange(SceneMode SceneMode)
+        {
+            var isActive = SceneMode == SceneMode.First;
+            textPrefab.SetActive(isActive);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using Core.Providers.SceneState;
+using UnityEngine;
+using VContainer;
+using UniRx;
+
+namespace UIScene.Views
+{
+    /// <summary>
+    /// Shows its hint in every mode after First, based on the order of the enum.
+    /// </summary>
+    public class TextView3 : MonoBehaviour
+    {
+        private ISceneStateProvider _sceneStateProvider;
+    
+        [SerializeField] private GameObject textPrefab;
+
+        [Inject]
+        private void Construct(ISceneStateProvider sceneStateProvider)
+        {
+            _sceneStateProvider = sceneStateProvider;
+        }
+
+        private void Start()
+        {
+            _sceneStateProvider.CurrentMode.Subscribe(HandleStateChange).AddTo(this);
+        }
+    
+        private void HandleStateChange(SceneMode SceneMode)
+        {
+            var isActive = SceneMode > SceneMode.First;
+            textPrefab.SetActive(isActive);
+        }
+    }
+}
