@@ -6,6 +6,10 @@ using UniRx;
 public enum SceneMode
 {
     None,
+    First,
+    Second,
+    Third,
+    Fourth,
     Menu,
     Game
 }

@@ -1,5 +1,4 @@
 using Core.Settings;
-using GameScene.Utils;
 using UniRx;
 using UnityEngine;
 using VContainer.Unity;

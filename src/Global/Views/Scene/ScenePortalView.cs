@@ -14,8 +14,7 @@ namespace Global.Views.Scene
         [Header("Destination")]
         [SerializeField] private string targetSceneName;
         /// <summary>
-        /// Serialized with the destination, but Interact passes only the scene name to the scene
-        /// service.
+        /// Passed on with the destination, so the loaded scene spawns the player at this entrance.
         /// </summary>
         [SerializeField] private string entranceId;
 
@@ -29,7 +28,7 @@ namespace Global.Views.Scene
 
         public void Interact()
         {
-            _sceneLoader.LoadScene(targetSceneName);
+            _sceneLoader.LoadScene(targetSceneName, entranceId);
         }
     }
 }

@@ -28,10 +28,13 @@ namespace Global.Views.Scene
         }
 
         /// <summary>
-        /// Currently has no body, so Start spawns nothing.
+        /// Spawns at the point whose id is the entrance the scene was loaded with, or at the first
+        /// point when none matches.
         /// </summary>
         private void SpawnPlayer()
         {
+            var point = spawnPoints.Find(p => p.id == _sceneService.EntranceId) ?? spawnPoints[0];
+            Instantiate(playerPrefab, point.transform.position, point.transform.rotation);
         }
     }
 }

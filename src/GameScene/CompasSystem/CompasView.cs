@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace GameScene.CompasSystem
+{
+    /// <summary>
+    /// Holds the compass arrow that CompasService turns and hides; it gets no injection.
+    /// </summary>
+    public class CompasView : MonoBehaviour
+    {
+        public Transform arrow;
+    }
+}
