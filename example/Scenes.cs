@@ -88,7 +88,9 @@ namespace Example
 
         /// <summary>
         /// The menu room: camera at the origin looking down +z, the lever ahead, the settings sliders
-        /// to its left, the right slider and start button to its right, the quit door behind.
+        /// to its left, the right slider and start button to its right, the quit door behind. On a
+        /// 1920x1080 screen the volume slider is at (679, 446), sensitivity (820, 446), the lever
+        /// (960, 353), the right slider (1241, 446), the start button (1241, 727).
         /// </summary>
         private static void BuildMenu()
         {
@@ -103,9 +105,9 @@ namespace Example
             Engine.SetField(lever, "startPoint", start.transform);
             Engine.SetField(lever, "endPoint", end.transform);
 
-            var settings = Make("Settings", new Vector3(-6, -3, 10));
-            var volume = WithBox<SettingsSliderView>(Make("VolumeSlider", new Vector3(-2, 0, 0), settings.transform), Vector3.one);
-            var sensitivity = WithBox<SettingsSliderView>(Make("SensitivitySlider", new Vector3(0, 0, 0), settings.transform), Vector3.one);
+            var settings = Make("Settings", new Vector3(0, -3, 10));
+            var volume = WithBox<SettingsSliderView>(Make("VolumeSlider", new Vector3(-3, 0, 0), settings.transform), Vector3.one);
+            var sensitivity = WithBox<SettingsSliderView>(Make("SensitivitySlider", new Vector3(-1.5f, 0, 0), settings.transform), Vector3.one);
             var spot = Make("Spot Light", new Vector3(0, 5, 5));
             var light = spot.AddComponent<Light>();
             light.type = LightType.Spot;
@@ -122,8 +124,8 @@ namespace Example
             var text3 = Make("TextView3", new Vector3(0, 4, 10)).AddComponent<TextView3>();
             Engine.SetField(text3, "textPrefab", Text("Hint: pull it all the way", new Vector3(0, 4, 10)));
 
-            var rightSlider = WithBox<RightSliderView>(Make("RightSlider", new Vector3(6, -3, 10)), Vector3.one);
-            var startButton = WithBox<StartButton>(Make("StartButton", new Vector3(6, 2, 10)), Vector3.one);
+            var rightSlider = WithBox<RightSliderView>(Make("RightSlider", new Vector3(3, -3, 10)), Vector3.one);
+            var startButton = WithBox<StartButton>(Make("StartButton", new Vector3(3, 2, 10)), Vector3.one);
             WithBox<QuitDoorView>(Make("QuitDoor", new Vector3(0, 0, -10)), new Vector3(2, 4, 0.2f));
 
             var scope = Make("MainMenuLifetimeScope", Vector3.zero).AddComponent<MainMenuLifetimeScope>();
