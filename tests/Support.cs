@@ -24,7 +24,7 @@ namespace Tests
         {
             Engine.Reset();
             Engine.DataPath = _dataPath;
-            UnityEngine.Random.InitState(7);
+            UnityEngine.Random.InitState(1);
             Scenes.Start();
         }
 
