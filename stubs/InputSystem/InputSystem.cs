@@ -264,8 +264,6 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputActionMap> _maps = new();
 
-        public IReadOnlyList<InputActionMap> actionMaps => _maps;
-
         public void Enable()
         {
             foreach (var map in _maps.ToArray()) map.Enable();

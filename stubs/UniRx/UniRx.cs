@@ -5,28 +5,14 @@ using System.Runtime.ExceptionServices;
 
 namespace UniRx
 {
-    public struct Unit : IEquatable<Unit>
+    public struct Unit
     {
         public static Unit Default => default;
-
-        public bool Equals(Unit other) => true;
-        public override bool Equals(object obj) => obj is Unit;
-        public override int GetHashCode() => 0;
-        public override string ToString() => "()";
-
-        public static bool operator ==(Unit a, Unit b) => true;
-        public static bool operator !=(Unit a, Unit b) => false;
     }
 
     internal static class Disposable
     {
         public static readonly IDisposable Empty = new ActionDisposable(null);
-
-        public static IDisposable Create(Action dispose)
-        {
-            if (dispose == null) throw new ArgumentNullException(nameof(dispose));
-            return new ActionDisposable(dispose);
-        }
 
         // Runs its action on the first Dispose only.
         private sealed class ActionDisposable : IDisposable
@@ -67,11 +53,6 @@ namespace UniRx
             foreach (var entry in DetachAll()) entry.Observer.OnCompleted();
         }
 
-        public void OnError(Exception error)
-        {
-            foreach (var entry in DetachAll()) entry.Observer.OnError(error);
-        }
-
         public Entry[] DetachAll()
         {
             var all = _entries.ToArray();
@@ -101,46 +82,21 @@ namespace UniRx
         }
     }
 
-    public class Subject<T> : IObservable<T>, IObserver<T>, IDisposable
+    public class Subject<T> : IObservable<T>, IDisposable
     {
         private readonly ObserverList<T> _observers = new ObserverList<T>();
-        private bool _stopped;
-        private Exception _error;
         private bool _disposed;
 
         public void OnNext(T value)
         {
-            if (_stopped || _disposed) return;
+            if (_disposed) return;
             _observers.OnNext(value);
-        }
-
-        public void OnCompleted()
-        {
-            if (_stopped || _disposed) return;
-            _stopped = true;
-            _observers.OnCompleted();
-        }
-
-        public void OnError(Exception error)
-        {
-            if (error == null) throw new ArgumentNullException(nameof(error));
-            if (_stopped || _disposed) return;
-            _stopped = true;
-            _error = error;
-            _observers.OnError(error);
         }
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
             if (observer == null) throw new ArgumentNullException(nameof(observer));
             if (_disposed) return Disposable.Empty;
-            if (_stopped)
-            {
-                // A late subscriber to an ended subject is told how it ended.
-                if (_error != null) observer.OnError(_error);
-                else observer.OnCompleted();
-                return Disposable.Empty;
-            }
             return _observers.Add(observer);
         }
 
@@ -211,8 +167,6 @@ namespace UniRx
             _disposed = true;
             _observers.OnCompleted();
         }
-
-        public override string ToString() => _value == null ? "(null)" : _value.ToString();
     }
 
     public class CompositeDisposable : IDisposable
@@ -230,15 +184,6 @@ namespace UniRx
                 return;
             }
             _items.Add(item);
-        }
-
-        // As in Rx: the removed item is disposed.
-        public bool Remove(IDisposable item)
-        {
-            if (item == null) throw new ArgumentNullException(nameof(item));
-            if (!_items.Remove(item)) return false;
-            item.Dispose();
-            return true;
         }
 
         // Disposes the current items; the container stays usable.

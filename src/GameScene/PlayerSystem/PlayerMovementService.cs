@@ -79,11 +79,7 @@ namespace GameScene.PlayerSystem
                 return;
             }
 
-            var controller = _playerView.controller != null
-                ? _playerView.controller
-                : _playerView.GetComponent<CharacterController>();
-            if (controller == null || !controller.enabled) return;
-
+            var controller = _playerView.controller;
             float deltaTime = Time.deltaTime;
             bool grounded = controller.isGrounded;
 
