@@ -9,7 +9,7 @@ using StubHost;
 
 namespace UnityEngine
 {
-    public enum FindObjectsSortMode { None, InstanceID }
+    public enum FindObjectsSortMode { None }
 
     public class Object
     {
@@ -19,8 +19,6 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get; set; } = "";
-
-        public int GetInstanceID() => _id;
 
         internal void WhenDestroyed(Action callback)
         {
@@ -222,16 +220,10 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
-        public Transform parent
-        {
-            get => _parent;
-            set => SetParent(value);
-        }
+        public Transform parent => _parent;
 
         public Transform root => _parent == null ? this : _parent.root;
-        public int childCount => _children.Count;
         internal List<Transform> GetChildList() => _children;
-        public Transform GetChild(int index) => _children[index];
         public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 
         public Vector3 position
@@ -247,8 +239,6 @@ namespace UnityEngine
         }
 
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
 

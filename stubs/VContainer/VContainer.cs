@@ -55,12 +55,6 @@ namespace VContainer
 
         internal RegistrationBuilder(Registration registration) => this.registration = registration;
 
-        public RegistrationBuilder As<T>()
-        {
-            registration.types.Add(typeof(T));
-            return this;
-        }
-
         public RegistrationBuilder AsSelf()
         {
             registration.types.Add(registration.implementationType);
