@@ -112,6 +112,7 @@ namespace Example
             var light = spot.AddComponent<Light>();
             light.type = LightType.Spot;
             var lightView = spot.AddComponent<MainLightView>();
+            lightView.spotLight = light;
             var settingsView = settings.AddComponent<MainMenuSettingsView>();
             Engine.SetField(settingsView, "volumeSlider", volume);
             Engine.SetField(settingsView, "sensitivitySlider", sensitivity);

@@ -94,6 +94,11 @@ namespace Tests
             Assert.Equal((false, false, true), (hint1.activeSelf, hint2.activeSelf, hint3.activeSelf));
             SetMode(SceneMode.None);
             Assert.Equal((false, 170f), (hint1.activeSelf, light.spotAngle));
+
+            SetMode(SceneMode.Third);
+            Root<ISceneService>().LoadScene(Scenes.MenuScene);
+            Frames(2);
+            Assert.Equal(170f, Object.FindObjectsByType<Light>(FindObjectsSortMode.None)[0].spotAngle);
         }
 
         [Fact]
