@@ -39,7 +39,7 @@ namespace Example
             sounds.playerFootstep2 = Clip("Footstep2", 0.3f);
             sounds.sliderSwitch = Clip("SliderSwitch", 0.2f);
             var player = ScriptableObject.CreateInstance<PlayerWorldSettingsSo>();
-            player.playerSettings = new PlayerSettingsData();
+            player.playerSettings = new PlayerSettingsData { masterVolume = 0.8f, mouseSensitivity = 0.6f };
 
             var rootPrefab = Engine.Prefab("RootLifetimeScope");
             var root = rootPrefab.AddComponent<RootLifetimeScope>();

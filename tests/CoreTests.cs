@@ -31,7 +31,7 @@ namespace Tests
         [Fact]
         public void PlayerSettingsStartFromTheAssetAndComeBackSaved()
         {
-            Assert.Equal(0.5f, Root<IPlayerSettingsProvider>().MasterVolume.Value);
+            Assert.Equal((0.8f, 0.6f), (Root<IPlayerSettingsProvider>().MasterVolume.Value, Root<IPlayerSettingsProvider>().MouseSensitivity.Value));
             Root<IPlayerSettingsController>().SetVolume(0.3f);
             Root<IPlayerSettingsController>().SetSensitivity(0.9f);
             Restart();
@@ -56,6 +56,17 @@ namespace Tests
             Assert.Equal(5, Root<IProgressStateProvider>().GetState("coins"));
         }
 
+        private static int Jumps(string key)
+        {
+            var jumps = 0;
+            using (Root<IInputService>().OnJumpStarted.Subscribe(_ => jumps++))
+            {
+                InputDriver.Press(key);
+                InputDriver.Release(key);
+            }
+            return jumps;
+        }
+
         [Fact]
         public void ARebindingIsSavedReloadedAndReset()
         {
@@ -68,20 +79,11 @@ namespace Tests
             Assert.Equal("K", shown);
 
             Restart();
-            var jumps = 0;
-            Root<IInputService>().OnJumpStarted.Subscribe(_ => jumps++);
-            InputDriver.Press("<Keyboard>/space");
-            InputDriver.Press("<Keyboard>/k");
-            Assert.Equal(1, jumps);
-            InputDriver.Release("<Keyboard>/k");
-            InputDriver.Release("<Keyboard>/space");
+            Assert.Equal((1, 0), (Jumps("<Keyboard>/k"), Jumps("<Keyboard>/space")));
 
             Root<IInputService>().ResetBindings();
             Restart();
-            Root<IInputService>().OnJumpStarted.Subscribe(_ => jumps++);
-            InputDriver.Press("<Keyboard>/k");
-            InputDriver.Press("<Keyboard>/space");
-            Assert.Equal(2, jumps);
+            Assert.Equal((0, 1), (Jumps("<Keyboard>/k"), Jumps("<Keyboard>/space")));
         }
 
         [Fact]

@@ -123,15 +123,15 @@ namespace Tests
         [Fact]
         public void SettingsSlidersSaveVolumeAndSensitivityAndSetTheMixer()
         {
-            Run("mouse 679 446", "press " + Lmb, "look 0 -3 8", "release " + Lmb);
-            Run("mouse 820 446", "press " + Lmb, "look 0 3 8", "release " + Lmb);
+            Run("mouse 679 559", "press " + Lmb, "look 0 -3 8", "release " + Lmb);
+            Run("mouse 820 484", "press " + Lmb, "look 0 3 8", "release " + Lmb);
             Frames();
             Playing("MainMenuMusic1").outputAudioMixerGroup.audioMixer.GetFloat("MasterVolume", out var db);
 
             Restart();
             var volume = Root<IPlayerSettingsProvider>().MasterVolume.Value;
-            Assert.InRange(volume, 0.17f, 0.19f);
-            Assert.InRange(Root<IPlayerSettingsProvider>().MouseSensitivity.Value, 0.81f, 0.83f);
+            Assert.InRange(volume, 0.47f, 0.49f);
+            Assert.InRange(Root<IPlayerSettingsProvider>().MouseSensitivity.Value, 0.91f, 0.93f);
             Assert.Equal(Mathf.Log10(volume) * 20f, db, 3);
         }
 

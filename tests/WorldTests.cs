@@ -55,7 +55,7 @@ namespace Tests
         public void WalkingFollowsTheFacingAndAHeldJumpGoesHigherThanATap()
         {
             Enter();
-            Run("look 9 0 6");
+            Run("look 9 0 5");
             Assert.InRange(Player.transform.rotation.eulerAngles.y, 89f, 91f);
             var start = Player.transform.position;
             Run("press <Keyboard>/w", "wait 30", "release <Keyboard>/w", "wait 30");
@@ -85,7 +85,7 @@ namespace Tests
         public void MouseDeltaTurnsTheYawAndThePitchStopsAtItsLimit()
         {
             Enter();
-            Run("look -9 0 6", "look 0 -1000 5");
+            Run("look -9 0 5", "look 0 -1000 5");
             Assert.InRange(Mathf.DeltaAngle(0, Player.transform.rotation.eulerAngles.y), -91f, -89f);
             Assert.Equal(89f, Player.cameraFollowTarget.localRotation.eulerAngles.x, 2);
         }
@@ -115,7 +115,8 @@ namespace Tests
         public void TheCompassPointsAtThePickupRelativeToTheCamera()
         {
             Enter();
-            PickUp.transform.position = Player.transform.position + new Vector3(5, 0, 0);
+            Run("look 9 0 5");
+            PickUp.transform.position = Player.transform.position + new Vector3(0, 0, -5);
             Frames(2);
             Assert.Equal(90f, Scenes.World.compasView.arrow.localRotation.eulerAngles.y, 1);
         }
@@ -149,14 +150,16 @@ namespace Tests
         {
             Enter();
             var path = Player.transform.position;
-            Run("press <Keyboard>/w", "wait 60", "release <Keyboard>/w");
+            Run("press <Keyboard>/w", "wait 20", "release <Keyboard>/w");
             path = (path + Player.transform.position) / 2f;
             Collect(3);
             var spawn = Player.transform.position;
 
-            Run("wait 100");
+            Run("wait 60");
             Player.transform.position = path;
             Frames(2);
+            Assert.InRange(Remaining, 18.8f, 19.2f);
+            Run("wait 30");
             Assert.InRange(Remaining, 19.9f, 20f);
             Assert.True(Flat(spawn, Player.transform.position) < 0.2f);
             Assert.Equal("Loops: 1/5", Loops);
