@@ -58,7 +58,6 @@ namespace UnityEngine
         public static Vector3 up => new Vector3(0f, 1f, 0f);
         public static Vector3 down => new Vector3(0f, -1f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
-        public static Vector3 right => new Vector3(1f, 0f, 0f);
 
         public float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
@@ -248,14 +247,7 @@ namespace UnityEngine
         {
             Vector3 f = forward.normalized;
             if (f == Vector3.zero) return identity;
-            Vector3 r = Vector3.Cross(upwards, f);
-            if (r.sqrMagnitude < 1e-12f)
-            {
-                // forward parallel to upwards: take a right axis orthogonal to forward.
-                r = Vector3.right - f * Vector3.Dot(Vector3.right, f);
-                if (r.sqrMagnitude < 1e-12f) r = Vector3.Cross(Vector3.up, f);
-            }
-            r = r.normalized;
+            Vector3 r = Vector3.Cross(upwards, f).normalized;
             Vector3 u = Vector3.Cross(f, r);
             return FromBasis(r, u, f);
         }

@@ -51,8 +51,6 @@ namespace UnityEngine
 
         public override int GetHashCode() => _id;
 
-        public override string ToString() => $"{name} ({GetType().Name})";
-
         public static void Destroy(Object obj) => Engine.QueueDestroy(obj);
 
         public static void DontDestroyOnLoad(Object target)
@@ -66,9 +64,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             Instantiate(original, position, rotation, null);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object =>
-            Instantiate(original, null, null, parent);
-
         /// <summary>
         /// Copies the original's whole hierarchy; beforeAwake runs on the copy before its components
         /// wake (the container injects there).
@@ -76,14 +71,6 @@ namespace UnityEngine
         internal static T Instantiate<T>(T original, Vector3? position, Quaternion? rotation, Transform parent,
             Action<GameObject> beforeAwake = null) where T : Object
         {
-            if (original is ScriptableObject so)
-            {
-                var copy = (ScriptableObject)ScriptableObject.CreateInstance(so.GetType());
-                Cloner.CopyFields(so, copy, new Dictionary<Object, Object>());
-                copy.name = so.name + "(Clone)";
-                return (T)(Object)copy;
-            }
-
             var sourceGo = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = new Dictionary<Object, Object>();
             GameObject result;
@@ -124,8 +111,6 @@ namespace UnityEngine
         internal SceneData ownScene;
         private bool _activeSelf = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -144,7 +129,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public GameObject gameObject => this;
         internal SceneData scene => transform.root.gameObject.ownScene;
         internal bool InLoadedScene => scene != null && !destroyed;
 
@@ -171,8 +155,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        public T GetComponentInChildren<T>() => transform.GetComponentInChildren<T>();
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             (includeInactive || activeInHierarchy ? components.OfType<T>() : Enumerable.Empty<T>())
             .Concat(transform.GetChildList().SelectMany(c => c.gameObject.GetComponentsInChildren<T>(includeInactive))).ToArray();
@@ -190,12 +172,6 @@ namespace UnityEngine
         {
             get => gameObject.name;
             set => gameObject.name = value;
-        }
-
-        public string tag
-        {
-            get => gameObject.tag;
-            set => gameObject.tag = value;
         }
 
         public bool CompareTag(string value) => gameObject.CompareTag(value);
@@ -342,10 +318,6 @@ namespace UnityEngine
                     var newList = (IList)Activator.CreateInstance(value.GetType());
                     foreach (var item in list) newList.Add(Remap(item, map));
                     return newList;
-                case Array array:
-                    var newArray = (Array)array.Clone();
-                    for (var i = 0; i < array.Length; i++) newArray.SetValue(Remap(array.GetValue(i), map), i);
-                    return newArray;
                 default:
                     return value;
             }
@@ -392,8 +364,5 @@ namespace UnityEngine
 namespace UnityEngine.Serialization
 {
     [AttributeUsage(AttributeTargets.Field)]
-    public class FormerlySerializedAsAttribute : Attribute
-    {
-        public FormerlySerializedAsAttribute(string oldName) { }
-    }
+    public class FormerlySerializedAsAttribute : Attribute { }
 }

@@ -16,34 +16,30 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        public override Bounds bounds => new(transform.position + center, size);
+        public override Bounds bounds => new(transform.position, size);
     }
-
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public class CharacterController : Collider
     {
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public Vector3 center { get; set; }
         public bool isGrounded { get; private set; }
 
-        public override Bounds bounds => new(transform.position + center, new Vector3(radius * 2, height, radius * 2));
+        public override Bounds bounds => new(transform.position, new Vector3(radius * 2, height, radius * 2));
 
         /// <summary>Moves freely sideways; moving down stops on the top of the highest solid collider below.</summary>
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
-            if (!enabled) return CollisionFlags.None;
+            if (!enabled) return;
             var start = transform.position;
             var target = start + motion;
             isGrounded = false;
             if (motion.y <= 0f)
             {
-                var bottomBefore = start.y + center.y - height / 2f;
+                var bottomBefore = start.y - height / 2f;
                 var bottomAfter = bottomBefore + motion.y;
-                var footprint = new Bounds(target + center, new Vector3(radius * 2, 0f, radius * 2));
+                var footprint = new Bounds(target, new Vector3(radius * 2, 0f, radius * 2));
                 var best = float.NegativeInfinity;
                 foreach (var other in Physics.Colliders().Where(c => c != this && !c.isTrigger))
                 {
@@ -59,16 +55,13 @@ namespace UnityEngine
                 }
             }
             transform.position = target;
-            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
         }
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider.transform;
     }
 
     public static class Physics
@@ -91,7 +84,7 @@ namespace UnityEngine
                 var b = c.bounds;
                 if (b.Contains(origin) || !b.IntersectRay(ray, out var distance) || distance > nearest) continue;
                 nearest = distance;
-                hitInfo = new RaycastHit { point = ray.GetPoint(distance), distance = distance, collider = c };
+                hitInfo = new RaycastHit { point = ray.GetPoint(distance), collider = c };
             }
             return hitInfo.collider != null;
         }
