@@ -84,11 +84,6 @@ namespace UnityEngine.InputSystem
         internal static void SetButton(string path, bool pressed)
         {
             var key = Key(path);
-            var close = key.IndexOf(">/", StringComparison.Ordinal);
-            if (!key.StartsWith("<") || close < 2 || close + 2 >= key.Length)
-                throw new ArgumentException($"'{path}' is not a control path of the form <Device>/control.");
-            if (key == Key(DeltaPath) || key == Key(PositionPath))
-                throw new ArgumentException($"'{path}' is not a button; use SetMouseDelta or MovePointer.");
 
             var value = pressed ? 1f : 0f;
             if ((Buttons.TryGetValue(key, out var old) ? old : 0f) == value) return;

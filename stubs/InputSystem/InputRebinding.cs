@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine.InputSystem
@@ -13,29 +12,12 @@ namespace UnityEngine.InputSystem
         public static RebindingOperation PerformInteractiveRebinding(this InputAction action) =>
             new RebindingOperation(action);
 
-        // Readable names of the effective bindings: "K", "Space", "Left Shift", "W/A/S/D" for a 2D
-        // composite (Up/Left/Down/Right); several bindings are joined with " | ".
-        public static string GetBindingDisplayString(this InputAction action)
-        {
-            var texts = new List<string>();
-            var bindings = action.bindings;
-            for (var i = 0; i < bindings.Count; i++)
-            {
-                if (bindings[i].part != null) continue;
-                if (bindings[i].composite == null)
-                {
-                    texts.Add(ControlDisplayName(bindings[i].effectivePath));
-                    continue;
-                }
-
-                var parts = new List<InputBindingEntry>();
-                for (var j = i + 1; j < bindings.Count && bindings[j].part != null; j++) parts.Add(bindings[j]);
-                texts.Add(string.Join("/", parts
-                    .OrderBy(p => PartOrder(p.part))
-                    .Select(p => ControlDisplayName(p.effectivePath))));
-            }
-            return string.Join(" | ", texts);
-        }
+        // Readable names of the effective plain (non-composite) bindings: "K", "Space", "Left
+        // Shift"; several bindings are joined with " | ".
+        public static string GetBindingDisplayString(this InputAction action) =>
+            string.Join(" | ", action.bindings
+                .Where(b => b.part == null && b.composite == null)
+                .Select(b => ControlDisplayName(b.effectivePath)));
 
         // Only overridden bindings are listed, each by "Map/Action", its index among the action's
         // bindings, and the override path.
@@ -56,7 +38,7 @@ namespace UnityEngine.InputSystem
                     });
                 }
             }
-            return JsonSerializer.Serialize(list, JsonOptions);
+            return JsonSerializer.Serialize(list);
         }
 
         // Replaces the existing overrides with those in the JSON; entries that match no binding are
@@ -92,13 +74,6 @@ namespace UnityEngine.InputSystem
                 foreach (var binding in action.bindings) binding.overridePath = null;
             }
         }
-
-        // Keeps "<Keyboard>/k" readable instead of \u003C-escaped.
-        private static readonly JsonSerializerOptions JsonOptions =
-            new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-
-        private static int PartOrder(string part) =>
-            Array.IndexOf(new[] { "up", "left", "down", "right" }, part.ToLowerInvariant()) is var i && i >= 0 ? i : 4;
 
         // "<Keyboard>/leftShift" -> "Left Shift", "<Keyboard>/k" -> "K".
         private static string ControlDisplayName(string path)
@@ -176,13 +151,7 @@ namespace UnityEngine.InputSystem
                 _finished = true;
                 InputControls.RemoveRebind(this);
 
-                var target = _action.bindings.Find(b => b.composite == null);
-                if (target == null)
-                {
-                    target = new InputBindingEntry { path = string.Empty };
-                    _action.bindings.Add(target);
-                }
-                target.overridePath = path;
+                _action.bindings.Find(b => b.composite == null).overridePath = path;
                 // The control that completed the rebinding stays held; the action waits for its
                 // release.
                 _action.HoldOff();

@@ -26,21 +26,16 @@ namespace UnityEngine.InputSystem
     {
         public struct CallbackContext
         {
-            private readonly InputAction _action;
             private readonly object _value;
 
-            internal CallbackContext(InputAction action, object value)
+            internal CallbackContext(object value)
             {
-                _action = action;
                 _value = value;
             }
 
             public TValue ReadValue<TValue>() where TValue : struct
             {
-                if (_value == null) return default;
-                if (_value is TValue value) return value;
-                throw new InvalidOperationException(
-                    $"Cannot read value of type {typeof(TValue).Name} from action '{_action?.name}', whose value is a {_value.GetType().Name}.");
+                return _value == null ? default : (TValue)_value;
             }
         }
 
@@ -196,7 +191,7 @@ namespace UnityEngine.InputSystem
         }
 
         private void Fire(Action<CallbackContext> handler, object value) =>
-            handler?.Invoke(new CallbackContext(this, value));
+            handler?.Invoke(new CallbackContext(value));
 
         private static float Magnitude(object value) => value switch
         {
@@ -226,15 +221,13 @@ namespace UnityEngine.InputSystem
     {
         private readonly List<InputAction> _actions = new();
 
-        internal InputActionMap(InputActionAsset asset, string name)
+        internal InputActionMap(string name)
         {
-            this.asset = asset;
             this.name = name;
         }
 
         public string name { get; }
         public IReadOnlyList<InputAction> actions => _actions;
-        internal InputActionAsset asset { get; }
 
         public void Enable()
         {
@@ -251,8 +244,6 @@ namespace UnityEngine.InputSystem
 
         internal InputAction Add(string actionName, InputActionType type)
         {
-            if (FindAction(actionName) != null)
-                throw new InvalidOperationException($"Map '{name}' already has an action '{actionName}'.");
             var action = new InputAction(this, actionName, type);
             _actions.Add(action);
             InputControls.Register(action);
@@ -307,9 +298,7 @@ namespace UnityEngine.InputSystem
 
         internal InputActionMap Add(string mapName)
         {
-            if (_maps.Exists(m => string.Equals(m.name, mapName, StringComparison.OrdinalIgnoreCase)))
-                throw new InvalidOperationException($"The asset already has a map '{mapName}'.");
-            var map = new InputActionMap(this, mapName);
+            var map = new InputActionMap(mapName);
             _maps.Add(map);
             return map;
         }
@@ -342,8 +331,6 @@ namespace UnityEngine.InputSystem
 
         public static CompositeSyntax AddCompositeBinding(this InputAction action, string composite)
         {
-            if (!string.Equals(composite, "2DVector", StringComparison.OrdinalIgnoreCase))
-                throw new ArgumentException($"Only the 2DVector composite is supported, not '{composite}'.");
             action.bindings.Add(new InputBindingEntry { composite = composite });
             return new CompositeSyntax(action);
         }

@@ -95,7 +95,6 @@ namespace UniRx
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
-            if (observer == null) throw new ArgumentNullException(nameof(observer));
             if (_disposed) return Disposable.Empty;
             return _observers.Add(observer);
         }
@@ -141,7 +140,6 @@ namespace UniRx
 
         public IDisposable Subscribe(IObserver<T> observer)
         {
-            if (observer == null) throw new ArgumentNullException(nameof(observer));
             if (_disposed)
             {
                 observer.OnCompleted();
@@ -149,15 +147,7 @@ namespace UniRx
             }
 
             var subscription = _observers.Add(observer);
-            try
-            {
-                observer.OnNext(_value);
-            }
-            catch
-            {
-                subscription.Dispose();
-                throw;
-            }
+            observer.OnNext(_value);
             return subscription;
         }
 
@@ -177,7 +167,6 @@ namespace UniRx
 
         public void Add(IDisposable item)
         {
-            if (item == null) throw new ArgumentNullException(nameof(item));
             if (IsDisposed)
             {
                 item.Dispose();
@@ -229,8 +218,6 @@ namespace UniRx
     {
         public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext)
         {
-            if (source == null) throw new ArgumentNullException(nameof(source));
-            if (onNext == null) throw new ArgumentNullException(nameof(onNext));
             return source.Subscribe(new ActionObserver<T>(
                 onNext,
                 error => ExceptionDispatchInfo.Capture(error).Throw(),
@@ -239,8 +226,6 @@ namespace UniRx
 
         public static IObservable<T> Where<T>(this IObservable<T> source, Func<T, bool> predicate)
         {
-            if (source == null) throw new ArgumentNullException(nameof(source));
-            if (predicate == null) throw new ArgumentNullException(nameof(predicate));
             return new FuncObservable<T>(observer => source.Subscribe(new ActionObserver<T>(
                 value => { if (predicate(value)) observer.OnNext(value); },
                 observer.OnError,
@@ -250,7 +235,6 @@ namespace UniRx
         // Hides the source's type (a Subject can no longer be cast back and fed).
         public static IObservable<T> AsObservable<T>(this IObservable<T> source)
         {
-            if (source == null) throw new ArgumentNullException(nameof(source));
             return new FuncObservable<T>(source.Subscribe);
         }
     }
@@ -259,8 +243,6 @@ namespace UniRx
     {
         public static T AddTo<T>(this T disposable, CompositeDisposable container) where T : IDisposable
         {
-            if (disposable == null) throw new ArgumentNullException(nameof(disposable));
-            if (container == null) throw new ArgumentNullException(nameof(container));
             container.Add(disposable);
             return disposable;
         }
@@ -268,12 +250,6 @@ namespace UniRx
         // Disposed when the component (or its GameObject) is destroyed; at once if it already is.
         public static T AddTo<T>(this T disposable, UnityEngine.Component component) where T : IDisposable
         {
-            if (disposable == null) throw new ArgumentNullException(nameof(disposable));
-            if ((object)component == null)
-            {
-                disposable.Dispose();
-                return disposable;
-            }
             component.WhenDestroyed(disposable.Dispose);
             return disposable;
         }
@@ -306,10 +282,6 @@ namespace UniRx
             _subscribe = subscribe;
         }
 
-        public IDisposable Subscribe(IObserver<T> observer)
-        {
-            if (observer == null) throw new ArgumentNullException(nameof(observer));
-            return _subscribe(observer);
-        }
+        public IDisposable Subscribe(IObserver<T> observer) => _subscribe(observer);
     }
 }

@@ -13,7 +13,7 @@ namespace VContainer
     [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Field | AttributeTargets.Property)]
     public class InjectAttribute : Attribute { }
 
-    public enum Lifetime { Transient, Singleton, Scoped }
+    public enum Lifetime { Singleton, Scoped }
 
     public class VContainerException : Exception
     {
@@ -23,7 +23,6 @@ namespace VContainer
     public interface IObjectResolver : IDisposable
     {
         object Resolve(Type type);
-        void Inject(object instance);
     }
 
     public static class ObjectResolverExtensions
@@ -98,7 +97,6 @@ namespace VContainer
         private readonly Dictionary<Type, Registration> _byType = new();
         private readonly Dictionary<Registration, object> _created = new();
         private readonly List<IDisposable> _disposables = new();
-        private readonly HashSet<Registration> _resolving = new();
 
         internal Container(List<Registration> registrations, Container parent)
         {
@@ -125,28 +123,20 @@ namespace VContainer
         private object Get(Registration r)
         {
             if (r.instance != null) return r.instance;
-            if (r.lifetime != Lifetime.Transient && _created.TryGetValue(r, out var existing)) return existing;
-            if (!_resolving.Add(r)) throw new VContainerException($"Circular dependency detected: {r.implementationType}");
-            try
+            if (_created.TryGetValue(r, out var existing)) return existing;
+            object made;
+            if (r.prefab != null)
             {
-                object made;
-                if (r.prefab != null)
-                {
-                    made = Object.Instantiate(r.prefab, null, null, null, InjectGameObject);
-                }
-                else
-                {
-                    made = Construct(r.implementationType);
-                    Inject(made);
-                    if (made is IDisposable d) _disposables.Add(d);
-                }
-                if (r.lifetime != Lifetime.Transient) _created[r] = made;
-                return made;
+                made = Object.Instantiate(r.prefab, null, null, null, InjectGameObject);
             }
-            finally
+            else
             {
-                _resolving.Remove(r);
+                made = Construct(r.implementationType);
+                Inject(made);
+                if (made is IDisposable d) _disposables.Add(d);
             }
+            _created[r] = made;
+            return made;
         }
 
         private object Construct(Type type)
@@ -157,15 +147,13 @@ namespace VContainer
             return ctor.Invoke(ctor.GetParameters().Select(p => Resolve(p.ParameterType)).ToArray());
         }
 
-        public void Inject(object instance)
+        private void Inject(object instance)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var type = instance.GetType(); type != null && type != typeof(object); type = type.BaseType)
             {
                 foreach (var f in type.GetFields(flags).Where(f => f.IsDefined(typeof(InjectAttribute))))
                     f.SetValue(instance, Resolve(f.FieldType));
-                foreach (var p in type.GetProperties(flags).Where(p => p.IsDefined(typeof(InjectAttribute))))
-                    p.SetValue(instance, Resolve(p.PropertyType));
                 foreach (var m in type.GetMethods(flags).Where(m => m.IsDefined(typeof(InjectAttribute))))
                     m.Invoke(instance, m.GetParameters().Select(p => Resolve(p.ParameterType)).ToArray());
             }
