@@ -8,7 +8,7 @@ namespace GameScene.CompasSystem
 {
     /// <summary>
     /// Each frame yaws the compass arrow by the signed angle from the camera's flat facing to the
-    /// flat direction of the active pickup; the arrow is hidden while there is no pickup.
+    /// flat direction of the active pickup.
     /// </summary>
     public class CompasService : ITickable
     {
@@ -28,17 +28,9 @@ namespace GameScene.CompasSystem
         public void Tick()
         {
             var pickUp = _pickUpStateProvider.ActivePickUp.Value;
-            var arrowObject = _compasView.arrow.gameObject;
+            if (pickUp == null) return;
 
-            bool hasPickUp = pickUp != null;
-            if (arrowObject.activeSelf != hasPickUp) arrowObject.SetActive(hasPickUp);
-            if (!hasPickUp) return;
-
-            // Until CameraView registers itself the arrow keeps its last rotation.
-            var camera = _cameraStateProvider.ActiveCamera.Value;
-            if (camera == null) return;
-
-            Transform cameraTransform = camera.transform;
+            Transform cameraTransform = _cameraStateProvider.ActiveCamera.Value.transform;
             Vector3 forward = cameraTransform.forward;
             forward.y = 0f;
             Vector3 toPickUp = pickUp.transform.position - cameraTransform.position;

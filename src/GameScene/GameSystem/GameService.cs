@@ -36,7 +36,6 @@ namespace GameScene.GameSystem
         private IAudioHandle _musicHandle;
         private int _loops;
         private int _pickUps;
-        private bool _finished;
 
         [Inject]
         public GameService(
@@ -75,7 +74,7 @@ namespace GameScene.GameSystem
             _timeLoopService.OnTimeExpired.Subscribe(_ => RetryLoop()).AddTo(_disposables);
             _trailService.OnPlayerCollision.Subscribe(_ => RetryLoop()).AddTo(_disposables);
 
-            BeginLoop(newSpawnPoint: true, saveGhost: false);
+            BeginLoop(true, false);
         }
 
         /// <summary>
@@ -101,15 +100,11 @@ namespace GameScene.GameSystem
         /// </summary>
         private void RetryLoop()
         {
-            if (_finished) return;
-
-            BeginLoop(newSpawnPoint: false, saveGhost: false);
+            BeginLoop(false, false);
         }
 
         private void HandlePickedUp()
         {
-            if (_finished) return;
-
             _pickUps++;
             _canvasView.SetThingsCounter(_pickUps, _settings.pickUpsForLoop);
 
@@ -124,11 +119,10 @@ namespace GameScene.GameSystem
 
             if (_loops < _settings.loopsCount)
             {
-                BeginLoop(newSpawnPoint: true, saveGhost: true);
+                BeginLoop(true, true);
                 return;
             }
 
-            _finished = true;
             _timeLoopService.StopLoop();
             _trailService.SetTrailActive(false);
             _sceneService.LoadScene(MenuSceneName);

@@ -71,13 +71,7 @@ namespace GameScene.PlayerSystem
 
         public void Tick()
         {
-            if (!_active || _playerView == null)
-            {
-                // Input from other modes is dropped, so it cannot fire a jump later.
-                _jumpRequested = false;
-                _jumpReleased = false;
-                return;
-            }
+            if (!_active || _playerView == null) return;
 
             var controller = _playerView.controller;
             float deltaTime = Time.deltaTime;

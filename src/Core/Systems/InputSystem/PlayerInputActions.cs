@@ -60,7 +60,6 @@ namespace Core.Systems.InputSystem
             public InputAction Esc => m_Wrapper.m_Special_Esc;
             public InputActionMap Get() { return m_Wrapper.m_Special; }
             public void Enable() { Get().Enable(); }
-            public void Disable() { Get().Disable(); }
         }
 
         public SpecialActions Special => new SpecialActions(this);
@@ -82,7 +81,6 @@ namespace Core.Systems.InputSystem
             public InputAction Sprint => m_Wrapper.m_Gameplay_Sprint;
             public InputActionMap Get() { return m_Wrapper.m_Gameplay; }
             public void Enable() { Get().Enable(); }
-            public void Disable() { Get().Disable(); }
         }
 
         public GameplayActions Gameplay => new GameplayActions(this);
@@ -100,7 +98,6 @@ namespace Core.Systems.InputSystem
             public InputAction LMB => m_Wrapper.m_Menu_LMB;
             public InputActionMap Get() { return m_Wrapper.m_Menu; }
             public void Enable() { Get().Enable(); }
-            public void Disable() { Get().Disable(); }
         }
 
         public MenuActions Menu => new MenuActions(this);
