@@ -285,11 +285,11 @@ namespace UnityEngine
             return copy;
         }
 
-        internal static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
+        private static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
             if (from is Behaviour b) ((Behaviour)to).enabled = b.enabled;
             for (var type = from.GetType(); type != typeof(Behaviour) && type != typeof(Component) &&
-                 type != typeof(ScriptableObject) && type != typeof(Object); type = type.BaseType)
+                 type != typeof(Object); type = type.BaseType)
             {
                 var engineType = type.Assembly == typeof(Object).Assembly;
                 foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public |

@@ -42,7 +42,6 @@ namespace VContainer
     {
         public Type implementationType;
         public readonly List<Type> types = new();
-        public Lifetime lifetime;
         public object instance;
         public bool injectInstance;
         public Component prefab;
@@ -78,16 +77,16 @@ namespace VContainer
         }
 
         public RegistrationBuilder Register<T>(Lifetime lifetime) =>
-            Add(new Registration { implementationType = typeof(T), lifetime = lifetime });
+            Add(new Registration { implementationType = typeof(T) });
 
         public RegistrationBuilder RegisterInstance<T>(T instance) =>
-            Add(new Registration { implementationType = typeof(T), lifetime = Lifetime.Singleton, instance = instance });
+            Add(new Registration { implementationType = typeof(T), instance = instance });
 
         public RegistrationBuilder RegisterComponent<T>(T component) where T : Component =>
-            Add(new Registration { implementationType = typeof(T), lifetime = Lifetime.Singleton, instance = component, injectInstance = true });
+            Add(new Registration { implementationType = typeof(T), instance = component, injectInstance = true });
 
         public RegistrationBuilder RegisterComponentInNewPrefab<T>(T prefab, Lifetime lifetime) where T : Component =>
-            Add(new Registration { implementationType = typeof(T), lifetime = lifetime, prefab = prefab });
+            Add(new Registration { implementationType = typeof(T), prefab = prefab });
     }
 
     internal class Container : IObjectResolver
