@@ -3,7 +3,7 @@ using UnityEngine;
 namespace GameScene.CompasSystem
 {
     /// <summary>
-    /// Holds the compass arrow that CompasService turns and hides; it gets no injection.
+    /// Holds the compass arrow that CompasService turns; it gets no injection.
     /// </summary>
     public class CompasView : MonoBehaviour
     {
