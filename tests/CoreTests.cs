@@ -124,7 +124,8 @@ namespace Tests
             Assert.Null(audio.Play(null, AudioOptions.Default));
 
             MessageBroker.Default.Publish(new PlaySfxEvent(clip, 0.7f));
-            Assert.Equal(0.7f, Playing("Long").volume);
+            var sfx = Playing("Long");
+            Assert.Equal((0.7f, 1f), (sfx.volume, sfx.pitch));
 
             for (var i = 0; i < 15; i++) audio.Play(clip, AudioOptions.Default);
             Assert.NotNull(GameObject.Find("AudioChannel_15"));

@@ -84,12 +84,13 @@ namespace Core.Systems.AudioSystem
                 .Receive<PlaySfxEvent>()
                 .Subscribe(evt =>
                 {
-                    // Options built here leave pitch at zero and loop off; spatial blend is full
+                    // Options built here play at normal pitch with loop off; spatial blend is full
                     // 3D only when a position is given.
                     Play(evt.clip, new AudioOptions
                     {
                         group = AudioGroup.Sfx,
                         volume = evt.volume,
+                        pitch = 1f,
                         spatialBlend = evt.position.HasValue ? 1.0f : 0.0f
                     }, evt.position);
                 })
