@@ -87,6 +87,23 @@ namespace Tests
         }
 
         [Fact]
+        public void ARebindingReplacesOneStillWaitingAndLeavesItsActionAsTheGameModeHadIt()
+        {
+            var input = Root<IInputService>();
+            input.StartRebind("Jump", null);
+            input.StartRebind("Sprint", null);
+            InputDriver.Press("<Keyboard>/k");
+            InputDriver.Release("<Keyboard>/k");
+            Assert.Equal((0, 1), (Jumps("<Keyboard>/k"), Jumps("<Keyboard>/space")));
+
+            Root<IGameStateController>().SetMode(GameMode.Ui);
+            input.StartRebind("Jump", null);
+            InputDriver.Press("<Keyboard>/j");
+            InputDriver.Release("<Keyboard>/j");
+            Assert.Equal(0, Jumps("<Keyboard>/j"));
+        }
+
+        [Fact]
         public void GameModeDecidesWhichInputMapsAreLive()
         {
             var input = Root<IInputService>();

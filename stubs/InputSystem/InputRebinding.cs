@@ -109,6 +109,7 @@ namespace UnityEngine.InputSystem
             private readonly InputAction _action;
             private readonly List<string> _excluded = new();
             private Action<RebindingOperation> _onComplete;
+            private Action<RebindingOperation> _onCancel;
             private bool _started;
             private bool _finished;
 
@@ -129,6 +130,12 @@ namespace UnityEngine.InputSystem
                 return this;
             }
 
+            public RebindingOperation OnCancel(Action<RebindingOperation> callback)
+            {
+                _onCancel = callback;
+                return this;
+            }
+
             public RebindingOperation Start()
             {
                 if (_started || _finished) return this;
@@ -141,6 +148,15 @@ namespace UnityEngine.InputSystem
             {
                 _finished = true;
                 InputControls.RemoveRebind(this);
+            }
+
+            // Only a started rebinding that has not finished is canceled; it binds nothing.
+            public void Cancel()
+            {
+                if (!_started || _finished) return;
+                _finished = true;
+                InputControls.RemoveRebind(this);
+                _onCancel?.Invoke(this);
             }
 
             internal bool Accepts(string path) =>

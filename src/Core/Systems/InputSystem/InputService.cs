@@ -131,8 +131,12 @@ namespace Core.Systems.InputSystem
             var action = _playerInputActions.asset.FindAction(actionName);
             if (action == null) return;
 
+            // A rebind still waiting is canceled, which gives its action back its state.
+            _rebindOperation?.Cancel();
+
             // The action is disabled while rebinding so the key being captured does not also
-            // trigger it.
+            // trigger it, and enabled again after only if its game mode had it enabled.
+            var wasEnabled = action.enabled;
             action.Disable();
 
             // Mouse controls are excluded, so only non-mouse controls can be captured.
@@ -140,7 +144,7 @@ namespace Core.Systems.InputSystem
                 .WithControlsExcluding("Mouse")
                 .OnComplete(operation =>
                 {
-                    action.Enable();
+                    if (wasEnabled) action.Enable();
                     operation.Dispose();
 
                     // Saving happens on every completed rebind, so no separate save call is
@@ -148,6 +152,11 @@ namespace Core.Systems.InputSystem
                     SaveBindings();
 
                     onComplete?.Invoke(action.GetBindingDisplayString());
+                })
+                .OnCancel(operation =>
+                {
+                    if (wasEnabled) action.Enable();
+                    operation.Dispose();
                 })
                 .Start();
         }
