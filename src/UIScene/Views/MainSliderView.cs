@@ -66,7 +66,7 @@ namespace UIScene.Views
             transform.localPosition = _startLocalPosition;
 
             // Input is locked while the mode is First and unlocked again in any other mode.
-            _sceneStateProvider.CurrentMode.Subscribe(mode => _canUseRn = mode != SceneMode.First);
+            _sceneStateProvider.CurrentMode.Subscribe(mode => _canUseRn = mode != SceneMode.First).AddTo(_disposables);
 
             _inputService.MenuLook.Subscribe(HandleInput).AddTo(_disposables);
         }
