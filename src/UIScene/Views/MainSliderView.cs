@@ -156,7 +156,7 @@ namespace UIScene.Views
                 _wasPastMiddle = true;
 
                 // Trigger once
-                if ((int)_sceneStateProvider.CurrentMode.Value is 0)
+                if (_sceneStateProvider.CurrentMode.Value == SceneMode.None)
                 {
                     _sceneController.SetMode(SceneMode.First);
                 }
