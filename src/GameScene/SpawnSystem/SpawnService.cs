@@ -156,7 +156,7 @@ namespace GameScene.SpawnSystem
                 // ground.
                 Vector3 spawnPoint = hit.point + (Vector3.up * 1.2f);
 
-                float sqrDistanceToPointToAvoid = Vector3.Distance(spawnPoint, pointToAvoid);
+                float distanceToPointToAvoid = Vector3.Distance(spawnPoint, pointToAvoid);
 
                 float distanceToCenter = Vector3.Distance(spawnPoint, center);
 
@@ -169,7 +169,7 @@ namespace GameScene.SpawnSystem
 
                 // A point closer than minSafeDistance is penalised by 1000, so it is chosen only
                 // when every other candidate is also penalised.
-                if (sqrDistanceToPointToAvoid < minSafeDistance) score -= 1000f;
+                if (distanceToPointToAvoid < minSafeDistance) score -= 1000f;
 
                 switch(strategy)
                 {
@@ -179,12 +179,12 @@ namespace GameScene.SpawnSystem
 
                     case SpawnStrategy.PickUpTowardsEdges:
                         if (distanceRatio > 0.6f) score += 50f;
-                        if (sqrDistanceToPointToAvoid > maxSafeDistance) score += 20f;
+                        if (distanceToPointToAvoid > maxSafeDistance) score += 20f;
                         break;
 
                     case SpawnStrategy.PickUpTowardsCenter:
                         if (distanceRatio < 0.5f) score += 50f;
-                        if (sqrDistanceToPointToAvoid > maxSafeDistance) score += 20f;
+                        if (distanceToPointToAvoid > maxSafeDistance) score += 20f;
                         break;
                 }
 
