@@ -62,9 +62,9 @@ namespace GameScene.PlayerSystem
                     _lookDirection = new Vector2(inputVector.x, inputVector.y);
                 }).AddTo(_disposables);
 
-            _playerStateProvider.ActivePlayer.Subscribe(playerState =>
+            _playerStateProvider.ActivePlayer.Subscribe(player =>
             {
-                _playerView = playerState;
+                _playerView = player;
             }).AddTo(_disposables);
 
             // Look input is applied only in these game modes; input arriving in other modes still

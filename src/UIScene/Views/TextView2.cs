@@ -26,9 +26,9 @@ namespace UIScene.Views
             _sceneStateProvider.CurrentMode.Subscribe(HandleStateChange).AddTo(this);
         }
     
-        private void HandleStateChange(SceneMode SceneMode)
+        private void HandleStateChange(SceneMode mode)
         {
-            var isActive = SceneMode == SceneMode.First;
+            var isActive = mode == SceneMode.First;
             textPrefab.SetActive(isActive);
         }
     }

@@ -23,10 +23,10 @@ namespace Core.Providers.PlayerSettings
         public IReadOnlyReactiveProperty<float> MouseSensitivity => _mouseSensitivity;
         public IReadOnlyReactiveProperty<float> MasterVolume => _masterVolume;
 
-        public PlayerSettingsService(ISaveService saveSystem, PlayerWorldSettingsSo PlayerWorldSettings)
+        public PlayerSettingsService(ISaveService saveSystem, PlayerWorldSettingsSo playerWorldSettings)
         {
             _saveSystem = saveSystem;
-            _playerWorldSettings = PlayerWorldSettings;
+            _playerWorldSettings = playerWorldSettings;
         }
 
         public void Initialize()
