@@ -41,7 +41,7 @@ namespace GameScene.PlayerSystem
         private float _yaw;
         private float _targetYaw;
 
-        private readonly UniRx.CompositeDisposable _disposables = new();
+        private readonly CompositeDisposable _disposables = new();
 
         public PlayerCameraService(IInputService inputService, IPlayerStateProvider playerStateProvider,
             IGameStateProvider stateProvider, WorldSettingsSo worldSettings,
@@ -59,7 +59,7 @@ namespace GameScene.PlayerSystem
             _inputService.GameLook
                 .Subscribe(inputVector =>
                 {
-                    _lookDirection = new Vector2(inputVector.x, inputVector.y);
+                    _lookDirection = inputVector;
                 }).AddTo(_disposables);
 
             _playerStateProvider.ActivePlayer.Subscribe(player =>
