@@ -154,8 +154,7 @@ namespace UnityEngine.InputSystem
             public void Cancel()
             {
                 if (!_started || _finished) return;
-                _finished = true;
-                InputControls.RemoveRebind(this);
+                Dispose();
                 _onCancel?.Invoke(this);
             }
 
@@ -164,8 +163,7 @@ namespace UnityEngine.InputSystem
 
             internal void Complete(string path)
             {
-                _finished = true;
-                InputControls.RemoveRebind(this);
+                Dispose();
 
                 _action.bindings.Find(b => b.composite == null).overridePath = path;
                 // The control that completed the rebinding stays held; the action waits for its
