@@ -89,8 +89,8 @@ namespace GameScene.SpawnSystem
         {
             if (generateNewPosition)
             {
-                Vector3 currentPlayerPos = _spawnView.collider.bounds.center;
-                if (TryGetBestSpawnPosition(currentPlayerPos, SpawnStrategy.PlayerNearCenter, out Vector3 bestPosition))
+                Vector3 spawnAreaCenter = _spawnView.collider.bounds.center;
+                if (TryGetBestSpawnPosition(spawnAreaCenter, SpawnStrategy.PlayerNearCenter, out Vector3 bestPosition))
                 {
                     _currentPlayerSpawnPos = bestPosition;
                 }
