@@ -25,7 +25,7 @@ namespace Global.Views
             
             segmentCollider.isTrigger = true;
             // Stays off until SetColliderActive(true) is called.
-            segmentCollider.enabled = false; // Default disabled
+            segmentCollider.enabled = false;
         }
 
         public void SetColliderActive(bool state)
